@@ -1227,27 +1227,27 @@ namespace OnlineWeapons {
 			// on as the component hash.
 			choice.index = int.Parse(Read(weaponname + " Suppressor", vaultcontstring3));
 			if(choice.index > 0) {
-				Function.Call(Hash.GIVE_WEAPON_COMPONENT_TO_PED, Game.Player.Character, Function.Call<int>(Hash.GET_HASH_KEY, weaponname), suppressorhash(ref choice));
+				Function.Call(Hash.GIVE_WEAPON_COMPONENT_TO_PED, Game.Player.Character, (uint)selectedweapon, suppressorhash(ref choice));
 			}
 
 			choice.index = int.Parse(Read(weaponname + " Grip", vaultcontstring3));
 			if(choice.index > 0) {
-				Function.Call(Hash.GIVE_WEAPON_COMPONENT_TO_PED, Game.Player.Character, Function.Call<int>(Hash.GET_HASH_KEY, weaponname), griphash(ref choice));
+				Function.Call(Hash.GIVE_WEAPON_COMPONENT_TO_PED, Game.Player.Character, (uint)selectedweapon, griphash(ref choice));
 			}
 
 			choice.index = int.Parse(Read(weaponname + " Scope", vaultcontstring3));
 			if(choice.index > 0) {
-				Function.Call(Hash.GIVE_WEAPON_COMPONENT_TO_PED, Game.Player.Character, Function.Call<int>(Hash.GET_HASH_KEY, weaponname), scopehash(ref choice));
+				Function.Call(Hash.GIVE_WEAPON_COMPONENT_TO_PED, Game.Player.Character, (uint)selectedweapon, scopehash(ref choice));
 			}
 
 			choice.index = int.Parse(Read(weaponname + " Magazine", vaultcontstring3));
 			if(choice.index > 0) {
-				Function.Call(Hash.GIVE_WEAPON_COMPONENT_TO_PED, Game.Player.Character, Function.Call<int>(Hash.GET_HASH_KEY, weaponname), magazinehash(ref choice));
+				Function.Call(Hash.GIVE_WEAPON_COMPONENT_TO_PED, Game.Player.Character, (uint)selectedweapon, magazinehash(ref choice));
 			}
 
 			// The tint is applied unconditionally, so a stored 0 sets tint index 0 rather than
 			// leaving the current tint alone.
-			Function.Call(Hash.SET_PED_WEAPON_TINT_INDEX, Game.Player.Character, Function.Call<int>(Hash.GET_HASH_KEY, weaponname), int.Parse(Read(weaponname + " Tint", vaultcontstring3)));
+			Function.Call(Hash.SET_PED_WEAPON_TINT_INDEX, Game.Player.Character, (uint)selectedweapon, int.Parse(Read(weaponname + " Tint", vaultcontstring3)));
 		}
 
 		/// <summary>

@@ -7,7 +7,7 @@ using System.Globalization;
 namespace GTA.Native {
 	public enum Hash : ulong {
 		ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME, BEGIN_TEXT_COMMAND_DISPLAY_HELP, DOES_ENTITY_EXIST, DRAW_SPRITE,
-		END_TEXT_COMMAND_DISPLAY_HELP, GET_HASH_KEY, GET_RANDOM_INT_IN_RANGE, GET_TEXTURE_RESOLUTION,
+		END_TEXT_COMMAND_DISPLAY_HELP, GET_RANDOM_INT_IN_RANGE, GET_TEXTURE_RESOLUTION,
 		GIVE_WEAPON_COMPONENT_TO_PED, HAS_STREAMED_TEXTURE_DICT_LOADED, PLAY_SOUND_FRONTEND, REQUEST_ANIM_DICT,
 		REQUEST_SCRIPT_AUDIO_BANK, REQUEST_STREAMED_TEXTURE_DICT, SET_BLOCKING_OF_NON_TEMPORARY_EVENTS, SET_PED_CAN_RAGDOLL,
 		SET_PED_COMBAT_ATTRIBUTES, SET_PED_FLEE_ATTRIBUTES, SET_PED_HEARING_RANGE, SET_PED_SEEING_RANGE,
@@ -67,8 +67,6 @@ namespace GTA.Native {
 					return World.Entities.Contains(a[0].Value as Entity);
 				case Hash.GET_RANDOM_INT_IN_RANGE:
 					return random.Next((int)a[0].Value, (int)a[1].Value);
-				case Hash.GET_HASH_KEY:
-					return (int)Joaat((string)a[0].Value);
 				case Hash.REQUEST_STREAMED_TEXTURE_DICT:
 					TextureDicts.Add((string)a[0].Value);
 					break;
@@ -99,19 +97,6 @@ namespace GTA.Native {
 					break;
 			}
 			return null;
-		}
-
-		// The game's hash of a name: Jenkins' one-at-a-time over the lower-case text.
-		static uint Joaat(string text) {
-			uint h = 0;
-			foreach(char c in text.ToLowerInvariant()) {
-				h += c;
-				h += h << 10;
-				h ^= h >> 6;
-			}
-			h += h << 3;
-			h ^= h >> 11;
-			return h + (h << 15);
 		}
 	}
 }
