@@ -461,7 +461,7 @@ namespace OnlineWeapons {
 					Function.Call(Hash.REQUEST_ANIM_DICT, "missheistpaletoscoresetup_setup2");
 					Function.Call(Hash.REQUEST_ANIM_DICT, "missmic_4premierjimwaitbef_prem");
 
-					disab = Read("Disable High End Apartment Interaction Prompts", "Settings") == "1";
+					disablevendors = Read("Disable High End Apartment Interaction Prompts", "Settings") == "1";
 
 					// Vendors are spawned only when disablevendors is false. When they are not
 					// spawned, pedlist stays empty and state 1 never offers the purchase prompt.
@@ -908,8 +908,8 @@ namespace OnlineWeapons {
 						}
 					}
 
-					// Right and Left only set tbool flags here. Nothing in this menu changes i1 in
-					// response to them.
+					// Right and Left set tbool2 (changed) and tbool1 (true for Right). The weapon
+					// index is stepped just below.
 					if(Game.IsControlJustPressed(2, GTA.Control.FrontendRight)) {
 						tbool2 = true;
 						tbool1 = true;
@@ -918,6 +918,19 @@ namespace OnlineWeapons {
 					if(Game.IsControlJustPressed(2, GTA.Control.FrontendLeft)) {
 						tbool2 = true;
 						tbool1 = false;
+					}
+
+					// i1 moves by one within 0 to 35, the range the equip loops load back, and
+					// wraps at both ends. State 2 then rebuilds the menu for the new weapon.
+					if(tbool2) {
+						if(tbool1) {
+							i1++;
+							if(i1 > 35) i1 = 0;
+						} else {
+							i1--;
+							if(i1 < 0) i1 = 35;
+						}
+						m = 2;
 					}
 
 					// Accept does nothing while the weapon-name row (takeint 0) is highlighted.
@@ -1503,7 +1516,8 @@ namespace OnlineWeapons {
 		Vector3 wpos;
 		bool disab = false;
 		/// <summary>
-		/// Defaults to true, which skips the vendor spawning block in state 0.
+		/// Set in state 0 from the "Disable High End Apartment Interaction Prompts" setting. True
+		/// skips the vendor spawning block.
 		/// </summary>
 		private bool disablevendors = true;
 		Model cs;

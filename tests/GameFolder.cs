@@ -17,3 +17,18 @@ static class GameFolder {
 		return new OnlineWeapons.OnlineWeapons();
 	}
 }
+
+static class Frames {
+	// Runs a frame and returns what it printed.
+	public static string Run(params Control[] pressed) {
+		var output = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(output);
+		try {
+			Host.RunFrame(pressed);
+		} finally {
+			Console.SetOut(console);
+		}
+		return output.ToString();
+	}
+}
