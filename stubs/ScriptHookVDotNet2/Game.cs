@@ -10,8 +10,7 @@ namespace GTA {
 
 	public enum Font { ChaletLondon }
 
-	[Flags]
-	public enum AnimationFlags { None = 0, Loop = 1 }
+	public enum AnimationFlags { Loop = 1 }
 
 	public static class Game {
 		internal static HashSet<Control> Pressed;

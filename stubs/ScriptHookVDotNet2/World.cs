@@ -64,14 +64,6 @@ namespace GTA {
 			return !(left == right.name);
 		}
 
-		public override bool Equals(object obj) {
-			return obj is Model && this == (Model)obj;
-		}
-
-		public override int GetHashCode() {
-			return name == null ? 0 : name.ToLowerInvariant().GetHashCode();
-		}
-
 		public override string ToString() {
 			return name;
 		}
