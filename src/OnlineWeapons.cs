@@ -845,8 +845,8 @@ namespace OnlineWeapons {
 					selectweapon();
 					vaultcontstring = selectedweapon.ToString();
 					
-					// timer2 holds the display price. The purchase branch below deducts the same
-					// amount, 10000, so the two values must be changed together.
+					// timer2 holds the display price. The purchase branch below checks and deducts
+					// the same amount, 10000, so the values must be changed together.
 					timer2 = 10000;
 					cashmenu = new UIText("Weapon: " + vaultcontstring, new Point(230, 93), 0.6f, Color.White, GTA.Font.ChaletLondon, true, true, true);
 					cashmenu.Enabled = true;
@@ -965,9 +965,12 @@ namespace OnlineWeapons {
 								selectweapon();
 
 								// A weapon that is already held is not sold again, so the player
-								// is never charged twice for it.
+								// is never charged twice for it, and none is sold for less than
+								// its price.
 								if(Game.Player.Character.Weapons.HasWeapon(selectedweapon)) {
 									UI.Notify("You already own this weapon.");
+								} else if(Game.Player.Money < 10000) {
+									UI.Notify("You don't have enough money.");
 								} else {
 									Game.Player.Money -= 10000;
 									Game.Player.Character.Weapons.Give(selectedweapon, 999, false, true);

@@ -61,6 +61,15 @@ public class VendorTests {
 
 		Assert.Contains("notification: You already own this weapon.", Frames.Run(Control.FrontendAccept));
 		Assert.Equal(90000, Game.Player.Money);
+
+		Game.Player.Money = 9999;
+		Frames.Run(Control.FrontendRight);
+		Frames.Run();
+		Frames.Run(Control.ScriptPadDown);
+		Assert.Contains("notification: You don't have enough money.", Frames.Run(Control.FrontendAccept));
+		Assert.Equal(9999, Game.Player.Money);
+		Assert.False(Game.Player.Character.Weapons.HasWeapon(WeaponHash.CandyCane));
+		Assert.Equal("0", script.Read("CandyCane", "Michael"));
 	}
 
 	[Fact]
