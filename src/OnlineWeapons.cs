@@ -143,7 +143,7 @@ namespace OnlineWeapons {
 		bool lootcam = false;
 		bool haskeys = false;
 		bool twostageanim = false;
-		private int st = -1;
+		private int speechdeadline = -1;
 		private bool use2 = false;
 		private bool usped = false;
 		private int simpleanim = -1;
@@ -157,7 +157,7 @@ namespace OnlineWeapons {
 		float tablerangefloat2 = 0.45f;
 		Prop wb = null;
 		bool firstanimationforcayodone = false;
-		string vaultcontstring3 = null;
+		string weaponsection = null;
 		float bagrangefloat2 = 0.4f;
 		bool cashnuts = false;
 		bool key1agg = false;
@@ -224,7 +224,7 @@ namespace OnlineWeapons {
 		bool bhacked = false;
 		int nwoti = 0;
 		int ntime = 1;
-		int m = 0;
+		int state = 0;
 		Ped sped = null;
 		bool atl = true;
 		string componenttype = "Head";
@@ -266,7 +266,7 @@ namespace OnlineWeapons {
 		int enemctimes = 0;
 		string cashorgoldanimtable21 = null;
 		bool tbool1 = false;
-		bool tbool2 = false;
+		bool stepweapon = false;
 		bool tbool3 = false;
 		bool tbool4 = false;
 		Blip crateb = null;
@@ -284,7 +284,7 @@ namespace OnlineWeapons {
 		Prop depobocprop2;
 		Blip cashtable1blip2 = null;
 		bool l2 = false;
-		int takeint;
+		int menurow;
 		int take100int;
 		UIText testText;
 		List<Prop> truckplist = new List<Prop>();
@@ -337,10 +337,10 @@ namespace OnlineWeapons {
 		int removestufftimer;
 		int ttime = -2;
 		int mtime = -2;
-		int ftime = -2;
+		int menucharacter = -2;
 		WeaponHash gun;
 		bool gf = false;
-		int i1 = 0;
+		int weaponindex = 0;
 		Prop cashprop2;
 		private int tohostages;
 		private Prop depobocprop222;
@@ -348,7 +348,7 @@ namespace OnlineWeapons {
 		private Prop depobocprop;
 		bool ownscard;
 		private UIText ttx;
-		private int timer2;
+		private int price;
 		private UIText timerx;
 		private Ped tped;
 		private Ped tped2;
@@ -379,39 +379,39 @@ namespace OnlineWeapons {
 		float gr;
 
 		/// <summary>
-		/// Per-frame state machine driven by m. 0 equips saved weapons and spawns vendors, 1 waits
-		/// near a vendor, 2 builds the menu, 3 runs the menu, and 4 does nothing.
+		/// Per-frame state machine. 0 equips saved weapons and spawns vendors, 1 waits near a
+		/// vendor, 2 builds the menu, 3 runs the menu, and 4 does nothing.
 		/// </summary>
 		private void onTick(object sender, EventArgs e) {
-			// st is a game-time deadline set by Displayexit. Once the deadline passes, player
-			// speech is switched back on and the deadline is cleared to -1.
-			if(st != -1) {
-				if(Game.GameTime > st) {
-					st = -1;
+			// speechdeadline is a game time set by Displayexit. Once it passes, player speech is
+			// switched back on and the deadline is cleared to -1.
+			if(speechdeadline != -1) {
+				if(Game.GameTime > speechdeadline) {
+					speechdeadline = -1;
 					Function.Call(Hash.STOP_PED_SPEAKING, Game.Player.Character, false);
 				}
 			}
 
-			// These exits apply only while the menu is open (m of 2 or more). Reload closes the
+			// These exits apply only while the menu is open (state of 2 or more). Reload closes the
 			// menu and gives control back to the player.
-			if(m > 1) {
+			if(state > 1) {
 				if(Game.IsControlJustPressed(2, GTA.Control.Reload)) {
 					Game.Player.CanControlCharacter = true;
-					m = 1;
+					state = 1;
 				}
 				// On death the menu is closed and control is restored. The script then pauses 20
 				// seconds so that nothing re-triggers during the respawn.
 				if(Game.Player.Character.IsDead) {
-					m = 1;
+					state = 1;
 					Game.Player.CanControlCharacter = true;
 					Script.Wait(20000);
 				}
 			}
 
-			// m is also used as the loop counter in the equip loops below. That is why each of
-			// those loops sets m back to 1 afterwards: otherwise the state would be left at 36,
+			// state is also used as the loop counter in the equip loops below. That is why each of
+			// those loops sets state back to 1 afterwards: otherwise the state would be left at 36,
 			// which matches no case.
-			switch(m) {
+			switch(state) {
 				case 0:
 					tbool1 = true;
 
@@ -420,36 +420,36 @@ namespace OnlineWeapons {
 					// leaves the previous section in place, and an empty or non-numeric value
 					// throws.
 					if(Game.Player.Character.Model == "player_zero") {
-						vaultcontstring3 = "Michael";
+						weaponsection = "Michael";
 					} else if(Game.Player.Character.Model == "player_two") {
-						vaultcontstring3 = "Trevor";
+						weaponsection = "Trevor";
 					} else if(Game.Player.Character.Model == "player_one") {
-						vaultcontstring3 = "Franklin";
+						weaponsection = "Franklin";
 					} else {
 						switch(int.Parse(Read("NPC Weapons", "Settings"))) {
 							case 0:
-								vaultcontstring3 = "Michael"; break;
+								weaponsection = "Michael"; break;
 							case 1:
-								vaultcontstring3 = "Trevor"; break;
+								weaponsection = "Trevor"; break;
 							case 2:
-								vaultcontstring3 = "Franklin"; break;
+								weaponsection = "Franklin"; break;
 						}
 					}
 
 					// The model is remembered so that state 1 can spot a character switch and
 					// re-equip the weapons saved for the new character.
-					cs = Game.Player.Character.Model;
+					lastmodel = Game.Player.Character.Model;
 
 					if(tbool1) {
 						// Walks weapon indices 0 through 35. Each weapon marked "1" in the
 						// character's section is given with 999 rounds, and its saved attachments
 						// and tint are applied afterwards. Every weapon key must exist with a
 						// numeric value, or the parse throws.
-						for(m = 0; m < 36; m++) {
-							i1 = m;
+						for(state = 0; state < 36; state++) {
+							weaponindex = state;
 							selectweapon();
 
-							if(int.Parse(Read(selectedweapon.ToString(), vaultcontstring3)) == 1) {
+							if(int.Parse(Read(selectedweapon.ToString(), weaponsection)) == 1) {
 								Game.Player.Character.Weapons.Give(selectedweapon, 999, false, true);
 								applyweaponcomponents();
 							}
@@ -764,44 +764,44 @@ namespace OnlineWeapons {
 						}
 					}
 
-                    // The state is reset here because the equip loop above leaves m at 36.
-                    m = 1;
+                    // The state is reset here because the equip loop above leaves state at 36.
+                    state = 1;
                     tbool1 = false;
                     break;
                 case 1:
 					// Detects a character switch. The new character's section is resolved the same
 					// way as in state 0, and that character's saved weapons are given again.
-					if(Game.Player.Character.Model != cs) {
-						cs = Game.Player.Character.Model;
+					if(Game.Player.Character.Model != lastmodel) {
+						lastmodel = Game.Player.Character.Model;
 
 						if(Game.Player.Character.Model == "player_zero") {
-							vaultcontstring3 = "Michael";
+							weaponsection = "Michael";
 						} else if(Game.Player.Character.Model == "player_two") {
-							vaultcontstring3 = "Trevor";
+							weaponsection = "Trevor";
 						} else if(Game.Player.Character.Model == "player_one") {
-							vaultcontstring3 = "Franklin";
+							weaponsection = "Franklin";
 						} else {
 							switch(int.Parse(Read("NPC Weapons", "Settings"))) {
 								case 0:
-									vaultcontstring3 = "Michael"; break;
+									weaponsection = "Michael"; break;
 								case 1:
-									vaultcontstring3 = "Trevor"; break;
+									weaponsection = "Trevor"; break;
 								case 2:
-									vaultcontstring3 = "Franklin"; break;
+									weaponsection = "Franklin"; break;
 							}
 						}
 
-						for(m = 0; m < 36; m++) {
-							i1 = m;
+						for(state = 0; state < 36; state++) {
+							weaponindex = state;
 							selectweapon();
 
-							if(int.Parse(Read(selectedweapon.ToString(), vaultcontstring3)) == 1) {
+							if(int.Parse(Read(selectedweapon.ToString(), weaponsection)) == 1) {
 								Game.Player.Character.Weapons.Give(selectedweapon, 999, false, true);
 								applyweaponcomponents();
 							}
 						}
 
-						m = 1;
+						state = 1;
 					}
 
 					if(!disablevendors) {
@@ -813,22 +813,22 @@ namespace OnlineWeapons {
 								if(Game.Player.Character.Position.DistanceTo(c77.Position) < 1.7f) {
 									Displayexit("Press ~INPUT_CONTEXT~ to purchase weapons.");
 									if(Game.IsControlJustPressed(2, GTA.Control.Context)) {
-										// ftime records which story character opened the menu so
-										// that a purchase is saved to that character's section.
-										// For any other model, ftime keeps whatever value it last
-										// had, which starts at -2 and matches no section.
+										// menucharacter records which story character opened the
+										// menu so that a purchase is saved to that character's
+										// section. For any other model, it keeps whatever value it
+										// last had, which starts at -2 and matches no section.
 										if(Game.Player.Character.Model == "player_zero") {
-											ftime = 0;
+											menucharacter = 0;
 										} else if(Game.Player.Character.Model == "player_two") {
-											ftime = 1;
+											menucharacter = 1;
 										} else if(Game.Player.Character.Model == "player_one") {
-											ftime = 2;
+											menucharacter = 2;
 										}
 
 										// Player control is taken away for as long as the menu is
 										// open. It is given back only by Reload or death, in the
 										// check at the top of onTick.
-										m = 2;
+										state = 2;
 										Game.Player.CanControlCharacter = false;
 										Game.Player.Character.Task.LookAt(c77);
 										c77.Task.LookAt(Game.Player.Character);
@@ -840,25 +840,25 @@ namespace OnlineWeapons {
 
 					break;
 				case 2:
-					// i1 is the menu's weapon index. Its value from the last equip loop, 35,
+					// weaponindex is the menu's weapon. Its value from the last equip loop, 35,
 					// carries into here.
 					selectweapon();
 					vaultcontstring = selectedweapon.ToString();
 					
-					// timer2 holds the display price. The purchase branch below checks and deducts
+					// price is shown on the Buy row. The purchase branch below checks and deducts
 					// the same amount, 10000, so the values must be changed together.
-					timer2 = 10000;
+					price = 10000;
 					cashmenu = new UIText("Weapon: " + vaultcontstring, new Point(230, 93), 0.6f, Color.White, GTA.Font.ChaletLondon, true, true, true);
 					cashmenu.Enabled = true;
 					testText = new UIText("Customize", new Point(230, 130), 0.5f, Color.White, GTA.Font.ChaletLondon, true, true, true);
 					testText.Enabled = true;
-					sh = new UIText("Buy: $" + timer2.ToString(), new Point(230, 167), 0.5f, Color.White, GTA.Font.ChaletLondon, true, true, true);
+					sh = new UIText("Buy: $" + price.ToString(), new Point(230, 167), 0.5f, Color.White, GTA.Font.ChaletLondon, true, true, true);
 					sh.Enabled = true;
 
-					// takeint is the highlighted row: 0 is the weapon name, 1 is Customize and 2
+					// menurow is the highlighted row: 0 is the weapon name, 1 is Customize and 2
 					// is Buy. The highlighted row is drawn at scale 0.6 and the others at 0.5.
-					m = 3; takeint = 0;
-					tbool2 = false;
+					state = 3; menurow = 0;
+					stepweapon = false;
 					tbool1 = false;
 					
 					break;
@@ -884,13 +884,13 @@ namespace OnlineWeapons {
 
 						// Moving down from row 0 jumps to row 2 (Buy), and moving down from row 2
 						// wraps back to row 0.
-						switch(takeint) {
+						switch(menurow) {
 							case 0:
-								cashmenu.Scale = 0.5f; sh.Scale = 0.6f; takeint = 2; break;
+								cashmenu.Scale = 0.5f; sh.Scale = 0.6f; menurow = 2; break;
 							case 1:
-								testText.Scale = 0.5f; sh.Scale = 0.6f; takeint = 2; break;
+								testText.Scale = 0.5f; sh.Scale = 0.6f; menurow = 2; break;
 							case 2:
-								sh.Scale = 0.5f; cashmenu.Scale = 0.6f; takeint = 0; break;
+								sh.Scale = 0.5f; cashmenu.Scale = 0.6f; menurow = 0; break;
 						}
 					}
 
@@ -898,65 +898,65 @@ namespace OnlineWeapons {
 						Function.Call(Hash.REQUEST_SCRIPT_AUDIO_BANK, "HUD_MINI_GAME_SOUNDSET", 1);
 						Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "NAV_UP_DOWN", "HUD_MINI_GAME_SOUNDSET", 1);
 
-						switch(takeint) {
+						switch(menurow) {
 							case 0:
-								cashmenu.Scale = 0.5f; sh.Scale = 0.6f; takeint = 2; break;
+								cashmenu.Scale = 0.5f; sh.Scale = 0.6f; menurow = 2; break;
 							case 1:
-								testText.Scale = 0.5f; cashmenu.Scale = 0.6f; takeint = 0; break;
+								testText.Scale = 0.5f; cashmenu.Scale = 0.6f; menurow = 0; break;
 							case 2:
-								sh.Scale = 0.5f; cashmenu.Scale = 0.6f; takeint = 0; break;
+								sh.Scale = 0.5f; cashmenu.Scale = 0.6f; menurow = 0; break;
 						}
 					}
 
-					// Right and Left set tbool2 (changed) and tbool1 (true for Right). The weapon
-					// index is stepped just below.
+					// Right and Left set stepweapon and tbool1 (true for Right). The weapon index is
+					// stepped just below.
 					if(Game.IsControlJustPressed(2, GTA.Control.FrontendRight)) {
-						tbool2 = true;
+						stepweapon = true;
 						tbool1 = true;
 					}
 
 					if(Game.IsControlJustPressed(2, GTA.Control.FrontendLeft)) {
-						tbool2 = true;
+						stepweapon = true;
 						tbool1 = false;
 					}
 
-					// i1 moves by one within 0 to 35, the range the equip loops load back, and
+					// weaponindex moves by one within 0 to 35, the range the equip loops load back, and
 					// wraps at both ends. State 2 then rebuilds the menu for the new weapon.
-					if(tbool2) {
+					if(stepweapon) {
 						if(tbool1) {
-							i1++;
-							if(i1 > 35) i1 = 0;
+							weaponindex++;
+							if(weaponindex > 35) weaponindex = 0;
 						} else {
-							i1--;
-							if(i1 < 0) i1 = 35;
+							weaponindex--;
+							if(weaponindex < 0) weaponindex = 35;
 						}
-						m = 2;
+						state = 2;
 					}
 
-					// Accept does nothing while the weapon-name row (takeint 0) is highlighted.
+					// Accept does nothing while the weapon-name row (menurow 0) is highlighted.
 					// Only the Customize and Buy rows act on it.
-					if(takeint != 0) {
+					if(menurow != 0) {
 						if(Game.IsControlJustPressed(2, GTA.Control.FrontendAccept) || Game.IsControlJustPressed(2, GTA.Control.ScriptRDown) || Game.IsControlJustPressed(2, GTA.Control.Sprint)) {
 							Function.Call(Hash.REQUEST_SCRIPT_AUDIO_BANK, "HUD_MINI_GAME_SOUNDSET", 1);
 							Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "SELECT", "HUD_MINI_GAME_SOUNDSET", 1);
 
-							if(takeint == 1) {
+							if(menurow == 1) {
 								selectweapon();
 
 								// Customizing is allowed only for a weapon the player already
 								// holds. The menu text is then rebuilt with attachment rows, and
 								// the state stays at 3.
 								if(Game.Player.Character.Weapons.HasWeapon(selectedweapon)) {
-									m = 4;
+									state = 4;
 									cashmenu = new UIText("Suppressor: " + vaultcontstring, new Point(230, 93), 0.6f, Color.White, GTA.Font.ChaletLondon, true, true, true);
 									cashmenu.Enabled = true;
 									testText = new UIText("Grip: " + vaultcontstring2, new Point(230, 130), 0.5f, Color.White, GTA.Font.ChaletLondon, true, true, true);
 									testText.Enabled = true;
-									sh = new UIText("Scope: " + timer2.ToString(), new Point(230, 167), 0.5f, Color.White, GTA.Font.ChaletLondon, true, true, true);
+									sh = new UIText("Scope: " + price.ToString(), new Point(230, 167), 0.5f, Color.White, GTA.Font.ChaletLondon, true, true, true);
 									sh.Enabled = true;
 
-									m = 3; takeint = 0;
-									tbool2 = false;
+									state = 3; menurow = 0;
+									stepweapon = false;
 									tbool1 = false;
 								} else {
 									UI.Notify("You don't own this weapon.");
@@ -975,21 +975,21 @@ namespace OnlineWeapons {
 									Game.Player.Money -= 10000;
 									Game.Player.Character.Weapons.Give(selectedweapon, 999, false, true);
 
-									// The section is picked from ftime, set when the menu was
-									// opened, not from the current model. With ftime at -2, the
-									// section resolved in state 0 or 1 is used instead.
-									switch(ftime) {
+									// The section is picked from menucharacter, set when the menu
+									// was opened, not from the current model. With menucharacter
+									// at -2, the section resolved in state 0 or 1 is used instead.
+									switch(menucharacter) {
 										case 0:
-											vaultcontstring3 = "Michael"; break;
+											weaponsection = "Michael"; break;
 										case 1:
-											vaultcontstring3 = "Trevor"; break;
+											weaponsection = "Trevor"; break;
 										case 2:
-											vaultcontstring3 = "Franklin"; break;
+											weaponsection = "Franklin"; break;
 									}
 
 									// Writes "1" under the weapon's name. The equip loops read
 									// exactly this key back on load and after a character switch.
-									Write(selectedweapon.ToString() ?? "", "1", vaultcontstring3);
+									Write(selectedweapon.ToString() ?? "", "1", weaponsection);
 								}
 							}
 						}
@@ -1024,12 +1024,12 @@ namespace OnlineWeapons {
 		}
 
 		/// <summary>
-		/// Maps i1 to a weapon hash. An i1 outside 0 to 36 leaves selectedweapon unchanged. The INI
-		/// keys are the ToString names of these hashes, so reordering this table keeps the saved
-		/// data valid.
+		/// Maps weaponindex to a weapon hash. A weaponindex outside 0 to 36 leaves selectedweapon
+		/// unchanged. The INI keys are the ToString names of these hashes, so reordering this table
+		/// keeps the saved data valid.
 		/// </summary>
 		private void selectweapon() {
-			switch(i1) {
+			switch(weaponindex) {
 				case 0:
 					selectedweapon = (WeaponHash)940833800u; break;
 				case 1:
@@ -1122,12 +1122,12 @@ namespace OnlineWeapons {
 		}
 
 		/// <summary>
-		/// Shows a help prompt and mutes player speech for 2000 ms. The next frames see st and
-		/// switch speech back on once that time has passed.
+		/// Shows a help prompt and mutes player speech for 2000 ms. The next frames see
+		/// speechdeadline and switch speech back on once that time has passed.
 		/// </summary>
 		private void Displayexit(string text) {
 			Function.Call(Hash.STOP_PED_SPEAKING, Game.Player.Character, true);
-			st = Game.GameTime + 2000;
+			speechdeadline = Game.GameTime + 2000;
 			Function.Call(Hash.BEGIN_TEXT_COMMAND_DISPLAY_HELP, "STRING");
 			Function.Call(Hash.ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME, text);
 			// A duration of -1 keeps the help text up until it is replaced. It is redrawn every
@@ -1232,7 +1232,7 @@ namespace OnlineWeapons {
 
 		/// <summary>
 		/// Re-applies the saved attachments for selectedweapon from the section in
-		/// vaultcontstring3. For each slot, 0 means none and 1 or higher picks an entry from that
+		/// weaponsection. For each slot, 0 means none and 1 or higher picks an entry from that
 		/// slot's table. All five keys must hold numbers, or the parse throws.
 		/// </summary>
 		private void applyweaponcomponents() {
@@ -1241,29 +1241,29 @@ namespace OnlineWeapons {
 
 			// An index above a table's range makes that table return 0, and that 0 is still passed
 			// on as the component hash.
-			choice.index = int.Parse(Read(weaponname + " Suppressor", vaultcontstring3));
+			choice.index = int.Parse(Read(weaponname + " Suppressor", weaponsection));
 			if(choice.index > 0) {
 				Function.Call(Hash.GIVE_WEAPON_COMPONENT_TO_PED, Game.Player.Character, (uint)selectedweapon, suppressorhash(ref choice));
 			}
 
-			choice.index = int.Parse(Read(weaponname + " Grip", vaultcontstring3));
+			choice.index = int.Parse(Read(weaponname + " Grip", weaponsection));
 			if(choice.index > 0) {
 				Function.Call(Hash.GIVE_WEAPON_COMPONENT_TO_PED, Game.Player.Character, (uint)selectedweapon, griphash(ref choice));
 			}
 
-			choice.index = int.Parse(Read(weaponname + " Scope", vaultcontstring3));
+			choice.index = int.Parse(Read(weaponname + " Scope", weaponsection));
 			if(choice.index > 0) {
 				Function.Call(Hash.GIVE_WEAPON_COMPONENT_TO_PED, Game.Player.Character, (uint)selectedweapon, scopehash(ref choice));
 			}
 
-			choice.index = int.Parse(Read(weaponname + " Magazine", vaultcontstring3));
+			choice.index = int.Parse(Read(weaponname + " Magazine", weaponsection));
 			if(choice.index > 0) {
 				Function.Call(Hash.GIVE_WEAPON_COMPONENT_TO_PED, Game.Player.Character, (uint)selectedweapon, magazinehash(ref choice));
 			}
 
 			// The tint is applied unconditionally, so a stored 0 sets tint index 0 rather than
 			// leaving the current tint alone.
-			Function.Call(Hash.SET_PED_WEAPON_TINT_INDEX, Game.Player.Character, (uint)selectedweapon, int.Parse(Read(weaponname + " Tint", vaultcontstring3)));
+			Function.Call(Hash.SET_PED_WEAPON_TINT_INDEX, Game.Player.Character, (uint)selectedweapon, int.Parse(Read(weaponname + " Tint", weaponsection)));
 		}
 
 		/// <summary>
@@ -1523,7 +1523,7 @@ namespace OnlineWeapons {
 		/// skips the vendor spawning block.
 		/// </summary>
 		private bool disablevendors = true;
-		Model cs;
+		Model lastmodel;
 		WeaponHash selectedweapon;
 	}
 }
