@@ -286,7 +286,7 @@ namespace OnlineWeapons {
 		bool l2 = false;
 		int menurow;
 		int take100int;
-		UIText testText;
+		UIText customizetext;
 		List<Prop> truckplist = new List<Prop>();
 		bool animover;
 		int lpl = 0;
@@ -333,7 +333,7 @@ namespace OnlineWeapons {
 		List<float> loh1 = new List<float>();
 		List<float> loh2 = new List<float>();
 		bool case20ofdisplay;
-		UIText cashmenu;
+		UIText weapontext;
 		int removestufftimer;
 		int ttime = -2;
 		int mtime = -2;
@@ -848,12 +848,12 @@ namespace OnlineWeapons {
 					// price is shown on the Buy row. The purchase branch below checks and deducts
 					// the same amount, 10000, so the values must be changed together.
 					price = 10000;
-					cashmenu = new UIText("Weapon: " + vaultcontstring, new Point(230, 93), 0.6f, Color.White, GTA.Font.ChaletLondon, true, true, true);
-					cashmenu.Enabled = true;
-					testText = new UIText("Customize", new Point(230, 130), 0.5f, Color.White, GTA.Font.ChaletLondon, true, true, true);
-					testText.Enabled = true;
-					sh = new UIText("Buy: $" + price.ToString(), new Point(230, 167), 0.5f, Color.White, GTA.Font.ChaletLondon, true, true, true);
-					sh.Enabled = true;
+					weapontext = new UIText("Weapon: " + vaultcontstring, new Point(230, 93), 0.6f, Color.White, GTA.Font.ChaletLondon, true, true, true);
+					weapontext.Enabled = true;
+					customizetext = new UIText("Customize", new Point(230, 130), 0.5f, Color.White, GTA.Font.ChaletLondon, true, true, true);
+					customizetext.Enabled = true;
+					buytext = new UIText("Buy: $" + price.ToString(), new Point(230, 167), 0.5f, Color.White, GTA.Font.ChaletLondon, true, true, true);
+					buytext.Enabled = true;
 
 					// menurow is the highlighted row: 0 is the weapon name, 1 is Customize and 2
 					// is Buy. The highlighted row is drawn at scale 0.6 and the others at 0.5.
@@ -870,8 +870,8 @@ namespace OnlineWeapons {
 					Game.DisableControlThisFrame(2, GTA.Control.CharacterWheel);
 					UI.ShowHelpMessage("Use ~INPUT_FRONTEND_LEFT~~INPUT_FRONTEND_RIGHT~ to cycle through the options. Use ~INPUT_SCRIPT_PAD_DOWN~~INPUT_SCRIPT_PAD_UP~ to scroll up and down. ~INPUT_RELOAD~ to leave.");
 
-					sh.Draw();
-					cashmenu.Draw();
+					buytext.Draw();
+					weapontext.Draw();
 
 					// Two black background bars are drawn behind the menu text. They appear only
 					// once the texture dictionary has streamed in.
@@ -886,11 +886,11 @@ namespace OnlineWeapons {
 						// wraps back to row 0.
 						switch(menurow) {
 							case 0:
-								cashmenu.Scale = 0.5f; sh.Scale = 0.6f; menurow = 2; break;
+								weapontext.Scale = 0.5f; buytext.Scale = 0.6f; menurow = 2; break;
 							case 1:
-								testText.Scale = 0.5f; sh.Scale = 0.6f; menurow = 2; break;
+								customizetext.Scale = 0.5f; buytext.Scale = 0.6f; menurow = 2; break;
 							case 2:
-								sh.Scale = 0.5f; cashmenu.Scale = 0.6f; menurow = 0; break;
+								buytext.Scale = 0.5f; weapontext.Scale = 0.6f; menurow = 0; break;
 						}
 					}
 
@@ -900,11 +900,11 @@ namespace OnlineWeapons {
 
 						switch(menurow) {
 							case 0:
-								cashmenu.Scale = 0.5f; sh.Scale = 0.6f; menurow = 2; break;
+								weapontext.Scale = 0.5f; buytext.Scale = 0.6f; menurow = 2; break;
 							case 1:
-								testText.Scale = 0.5f; cashmenu.Scale = 0.6f; menurow = 0; break;
+								customizetext.Scale = 0.5f; weapontext.Scale = 0.6f; menurow = 0; break;
 							case 2:
-								sh.Scale = 0.5f; cashmenu.Scale = 0.6f; menurow = 0; break;
+								buytext.Scale = 0.5f; weapontext.Scale = 0.6f; menurow = 0; break;
 						}
 					}
 
@@ -948,12 +948,12 @@ namespace OnlineWeapons {
 								// the state stays at 3.
 								if(Game.Player.Character.Weapons.HasWeapon(selectedweapon)) {
 									state = 4;
-									cashmenu = new UIText("Suppressor: " + vaultcontstring, new Point(230, 93), 0.6f, Color.White, GTA.Font.ChaletLondon, true, true, true);
-									cashmenu.Enabled = true;
-									testText = new UIText("Grip: " + vaultcontstring2, new Point(230, 130), 0.5f, Color.White, GTA.Font.ChaletLondon, true, true, true);
-									testText.Enabled = true;
-									sh = new UIText("Scope: " + price.ToString(), new Point(230, 167), 0.5f, Color.White, GTA.Font.ChaletLondon, true, true, true);
-									sh.Enabled = true;
+									weapontext = new UIText("Suppressor: " + vaultcontstring, new Point(230, 93), 0.6f, Color.White, GTA.Font.ChaletLondon, true, true, true);
+									weapontext.Enabled = true;
+									customizetext = new UIText("Grip: " + vaultcontstring2, new Point(230, 130), 0.5f, Color.White, GTA.Font.ChaletLondon, true, true, true);
+									customizetext.Enabled = true;
+									buytext = new UIText("Scope: " + price.ToString(), new Point(230, 167), 0.5f, Color.White, GTA.Font.ChaletLondon, true, true, true);
+									buytext.Enabled = true;
 
 									state = 3; menurow = 0;
 									stepweapon = false;
@@ -1500,7 +1500,7 @@ namespace OnlineWeapons {
 		float dphase;
 		float dspeed;
 		Camera _maincam;
-		UIText sh;
+		UIText buytext;
 		int dnum;
 		int curaptnum;
 		string cpm;
