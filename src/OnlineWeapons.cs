@@ -383,7 +383,7 @@ namespace OnlineWeapons {
 		/// vendor, 2 builds the menu, 3 runs the menu, and 4 does nothing.
 		/// </summary>
 		private void onTick(object sender, EventArgs e) {
-			// speechdeadline is a game time set by Displayexit. Once it passes, player speech is
+			// speechdeadline is a game time set by Displayhelp. Once it passes, player speech is
 			// switched back on and the deadline is cleared to -1.
 			if(speechdeadline != -1) {
 				if(Game.GameTime > speechdeadline) {
@@ -811,7 +811,7 @@ namespace OnlineWeapons {
 								// The purchase prompt shows within 1.7 m of any vendor that still
 								// exists.
 								if(Game.Player.Character.Position.DistanceTo(c77.Position) < 1.7f) {
-									Displayexit("Press ~INPUT_CONTEXT~ to purchase weapons.");
+									Displayhelp("Press ~INPUT_CONTEXT~ to purchase weapons.");
 									if(Game.IsControlJustPressed(2, GTA.Control.Context)) {
 										// menucharacter records which story character opened the
 										// menu so that a purchase is saved to that character's
@@ -875,8 +875,8 @@ namespace OnlineWeapons {
 
 					// Two black background bars are drawn behind the menu text. They appear only
 					// once the texture dictionary has streamed in.
-					TakeDrawSpriteCustom(0.12f, 0.15f);
-					TakeDrawSpriteCustom(0.12f, 0.25f);
+					DrawMenuBar(0.12f, 0.15f);
+					DrawMenuBar(0.12f, 0.25f);
 
 					if(Game.IsControlJustPressed(2, GTA.Control.ScriptPadDown)) {
 						Function.Call(Hash.REQUEST_SCRIPT_AUDIO_BANK, "HUD_MINI_GAME_SOUNDSET", 1);
@@ -1005,9 +1005,9 @@ namespace OnlineWeapons {
 		/// Draws one menu background bar centered at the given screen fraction. It is flipped 180
 		/// degrees and sized 0.21 by 0.04 of the screen.
 		/// </summary>
-		private void TakeDrawSpriteCustom(float spriteX = 0.85f, float spriteY = 0.97f)
+		private void DrawMenuBar(float spriteX = 0.85f, float spriteY = 0.97f)
 		{
-			var P8 = Function.Call<Vector3>(Hash.GET_TEXTURE_RESOLUTION, "timerbars", "all_black_bg");
+			Function.Call<Vector3>(Hash.GET_TEXTURE_RESOLUTION, "timerbars", "all_black_bg");
 			float sizeX = 0.21f;
 			float sizeY = 0.04f;
 			float rotation = 180.0f;
@@ -1125,7 +1125,7 @@ namespace OnlineWeapons {
 		/// Shows a help prompt and mutes player speech for 2000 ms. The next frames see
 		/// speechdeadline and switch speech back on once that time has passed.
 		/// </summary>
-		private void Displayexit(string text) {
+		private void Displayhelp(string text) {
 			Function.Call(Hash.STOP_PED_SPEAKING, Game.Player.Character, true);
 			speechdeadline = Game.GameTime + 2000;
 			Function.Call(Hash.BEGIN_TEXT_COMMAND_DISPLAY_HELP, "STRING");
