@@ -87,17 +87,17 @@ namespace OnlineWeapons {
 		/// one is checked before Delete.
 		/// </summary>
 		private void OnShutdown(object sender, EventArgs e) {
-			foreach(Ped cpedas in pedlist) {
-				if(Function.Call<bool>(Hash.DOES_ENTITY_EXIST, cpedas)) {
-					cpedas.Delete();
+			foreach(Ped ped in pedlist) {
+				if(Function.Call<bool>(Hash.DOES_ENTITY_EXIST, ped)) {
+					ped.Delete();
 				}
 			}
 
 			pedlist.Clear();
 
-			foreach(Prop cprop in proplist) {
-				if(Function.Call<bool>(Hash.DOES_ENTITY_EXIST, cprop)) {
-					cprop.Delete();
+			foreach(Prop prop in proplist) {
+				if(Function.Call<bool>(Hash.DOES_ENTITY_EXIST, prop)) {
+					prop.Delete();
 				}
 			}
 
@@ -757,9 +757,9 @@ namespace OnlineWeapons {
 						// Every vendor in pedlist is turned 180 degrees after all sites have been
 						// spawned. Any site-specific rotation above is therefore applied before
 						// this flip.
-						foreach(Ped c65 in pedlist) {
-							if(Function.Call<bool>(Hash.DOES_ENTITY_EXIST, c65)) {
-								c65.Heading += 180f;
+						foreach(Ped vendor in pedlist) {
+							if(Function.Call<bool>(Hash.DOES_ENTITY_EXIST, vendor)) {
+								vendor.Heading += 180f;
 							}
 						}
 					}
@@ -806,11 +806,11 @@ namespace OnlineWeapons {
 
 					if(!disablevendors) {
 
-						foreach(Ped c77 in pedlist) {
-							if(Function.Call<bool>(Hash.DOES_ENTITY_EXIST, c77)) {
+						foreach(Ped vendor in pedlist) {
+							if(Function.Call<bool>(Hash.DOES_ENTITY_EXIST, vendor)) {
 								// The purchase prompt shows within 1.7 m of any vendor that still
 								// exists.
-								if(Game.Player.Character.Position.DistanceTo(c77.Position) < 1.7f) {
+								if(Game.Player.Character.Position.DistanceTo(vendor.Position) < 1.7f) {
 									Displayhelp("Press ~INPUT_CONTEXT~ to purchase weapons.");
 									if(Game.IsControlJustPressed(2, GTA.Control.Context)) {
 										// menucharacter records which story character opened the
@@ -830,8 +830,8 @@ namespace OnlineWeapons {
 										// check at the top of onTick.
 										state = 2;
 										Game.Player.CanControlCharacter = false;
-										Game.Player.Character.Task.LookAt(c77);
-										c77.Task.LookAt(Game.Player.Character);
+										Game.Player.Character.Task.LookAt(vendor);
+										vendor.Task.LookAt(Game.Player.Character);
 									}
 								}
 							}
