@@ -470,13 +470,13 @@ namespace OnlineWeapons {
 					// Each vendor site follows the same pattern. A large crate is placed at a
 					// fixed world position and heading. A second crate is attached 2.4 m along its
 					// X axis, turned -90 degrees. A vendor ped is attached to the first crate.
-					spawnproptolistrdr("h4_prop_h4_crates_full_01a", new Vector3(-1369.09f, -453.2906f, 33.4455f), new Vector3(0.0f, 0.0f, -23.2884f), true, true, proplist);
-					// temproprdr is overwritten by every spawn, so the base crate has to be
+					spawnproptolist("h4_prop_h4_crates_full_01a", new Vector3(-1369.09f, -453.2906f, 33.4455f), new Vector3(0.0f, 0.0f, -23.2884f), true, true, proplist);
+					// spawnedprop is overwritten by every spawn, so the base crate has to be
 					// captured here, before the second crate replaces it.
-					Prop crate = temproprdr;
-					spawnproptolistrdr("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
-					temproprdr.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
-					temproprdr.HasCollision = true;
+					Prop crate = spawnedprop;
+					spawnproptolist("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
+					spawnedprop.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
+					spawnedprop.HasCollision = true;
 						
 					spawnpedtolist(vendorpedmodelname(), new Vector3(0f, 0f, 0f), 0f);
 					// The ped is spawned at the origin and only then attached. Its final position
@@ -500,11 +500,11 @@ namespace OnlineWeapons {
 					tped.CurrentBlip.Name = "Weapon Market";
 					tped.CurrentBlip.IsShortRange = true;
 
-						spawnproptolistrdr("h4_prop_h4_crates_full_01a", new Vector3(-1319.366f, -775.0715f, 18.875f), new Vector3(0.0f, 0.0f, 145.821f), true, true, proplist);
-						crate = temproprdr;
-						spawnproptolistrdr("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
-						temproprdr.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
-						temproprdr.HasCollision = true;
+						spawnproptolist("h4_prop_h4_crates_full_01a", new Vector3(-1319.366f, -775.0715f, 18.875f), new Vector3(0.0f, 0.0f, 145.821f), true, true, proplist);
+						crate = spawnedprop;
+						spawnproptolist("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
+						spawnedprop.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
+						spawnedprop.HasCollision = true;
 						
 						spawnpedtolist(vendorpedmodelname(), new Vector3(0f, 0f, 0f), 0f);
 						tped.AttachTo(crate, 0, new Vector3(1f, 0, 1f), new Vector3(0,0, -90f));
@@ -521,11 +521,11 @@ namespace OnlineWeapons {
 						tped.CurrentBlip.Name = "Weapon Market";
 						tped.CurrentBlip.IsShortRange = true;
 					
-					spawnproptolistrdr("h4_prop_h4_crates_full_01a", new Vector3(-676.525f, -1503.37f, 4.3733f), new Vector3(0.0f, 0.0f, 24.7717f), true, true, proplist);
-					crate = temproprdr;
-					spawnproptolistrdr("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
-					temproprdr.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
-					temproprdr.HasCollision = true;
+					spawnproptolist("h4_prop_h4_crates_full_01a", new Vector3(-676.525f, -1503.37f, 4.3733f), new Vector3(0.0f, 0.0f, 24.7717f), true, true, proplist);
+					crate = spawnedprop;
+					spawnproptolist("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
+					spawnedprop.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
+					spawnedprop.HasCollision = true;
 						
 					spawnpedtolist(vendorpedmodelname(), new Vector3(0f, 0f, 0f), 0f);
 					tped.AttachTo(crate, 0, new Vector3(1f, 0, 1f), new Vector3(0,0, -90f));
@@ -542,11 +542,11 @@ namespace OnlineWeapons {
 					tped.CurrentBlip.Name = "Weapon Market";
 					tped.CurrentBlip.IsShortRange = true;
 					
-				    spawnproptolistrdr("h4_prop_h4_crates_full_01a", new Vector3(-17.1098f, -1273.23f, 28.2025f), new Vector3(0.0f, 0.0f, -41.9391f), true, true, proplist);
-					crate = temproprdr;
-					spawnproptolistrdr("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
-					temproprdr.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
-					temproprdr.HasCollision = true;
+				    spawnproptolist("h4_prop_h4_crates_full_01a", new Vector3(-17.1098f, -1273.23f, 28.2025f), new Vector3(0.0f, 0.0f, -41.9391f), true, true, proplist);
+					crate = spawnedprop;
+					spawnproptolist("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
+					spawnedprop.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
+					spawnedprop.HasCollision = true;
 						
 					spawnpedtolist(vendorpedmodelname(), new Vector3(0f, 0f, 0f), 0f);
 					tped.AttachTo(crate, 0, new Vector3(1f, 0, 1f), new Vector3(0,0, -90f));
@@ -563,11 +563,11 @@ namespace OnlineWeapons {
 					tped.CurrentBlip.Name = "Weapon Market";
 					tped.CurrentBlip.IsShortRange = true;
 					
-					spawnproptolistrdr("h4_prop_h4_crates_full_01a", new Vector3(465.6494f, -730.9235f, 26.3077f), new Vector3(0.0f, 0.0f, 9.9985f), true, true, proplist);
-					crate = temproprdr;
-					spawnproptolistrdr("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
-					temproprdr.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
-					temproprdr.HasCollision = true;
+					spawnproptolist("h4_prop_h4_crates_full_01a", new Vector3(465.6494f, -730.9235f, 26.3077f), new Vector3(0.0f, 0.0f, 9.9985f), true, true, proplist);
+					crate = spawnedprop;
+					spawnproptolist("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
+					spawnedprop.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
+					spawnedprop.HasCollision = true;
 						
 					spawnpedtolist(vendorpedmodelname(), new Vector3(0f, 0f, 0f), 0f);
 					tped.AttachTo(crate, 0, new Vector3(1f, 0, 1f), new Vector3(0,0, -90f));
@@ -584,11 +584,11 @@ namespace OnlineWeapons {
 					tped.CurrentBlip.Name = "Weapon Market";
 					tped.CurrentBlip.IsShortRange = true;
 					
-					spawnproptolistrdr("h4_prop_h4_crates_full_01a", new Vector3(890.9734f, -922.204f, 25.2605f), new Vector3(0.0f, 0.0f, 8.6127f), true, true, proplist);
-					crate = temproprdr;
-					spawnproptolistrdr("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
-					temproprdr.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
-					temproprdr.HasCollision = true;
+					spawnproptolist("h4_prop_h4_crates_full_01a", new Vector3(890.9734f, -922.204f, 25.2605f), new Vector3(0.0f, 0.0f, 8.6127f), true, true, proplist);
+					crate = spawnedprop;
+					spawnproptolist("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
+					spawnedprop.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
+					spawnedprop.HasCollision = true;
 						
 					spawnpedtolist(vendorpedmodelname(), new Vector3(0f, 0f, 0f), 0f);
 					// The sites from here on use a 0.7 m offset and a +90 degree turn, instead of
@@ -607,11 +607,11 @@ namespace OnlineWeapons {
 					tped.CurrentBlip.Name = "Weapon Market";
 					tped.CurrentBlip.IsShortRange = true;
 					
-					spawnproptolistrdr("h4_prop_h4_crates_full_01a", new Vector3(1834.0469f, -1177.451f, 90.1716f), new Vector3(0.0f, 0.0f, -177.3f), true, true, proplist);
-					crate = temproprdr;
-					spawnproptolistrdr("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
-					temproprdr.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
-					temproprdr.HasCollision = true;
+					spawnproptolist("h4_prop_h4_crates_full_01a", new Vector3(1834.0469f, -1177.451f, 90.1716f), new Vector3(0.0f, 0.0f, -177.3f), true, true, proplist);
+					crate = spawnedprop;
+					spawnproptolist("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
+					spawnedprop.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
+					spawnedprop.HasCollision = true;
 						
 					spawnpedtolist(vendorpedmodelname(), new Vector3(0f, 0f, 0f), 0f);
 					tped.AttachTo(crate, 0, new Vector3(0.7f, 0, 1f), new Vector3(0,0, 90f));
@@ -628,11 +628,11 @@ namespace OnlineWeapons {
 					tped.CurrentBlip.Name = "Weapon Market";
 					tped.CurrentBlip.IsShortRange = true;
 					
-					spawnproptolistrdr("h4_prop_h4_crates_full_01a", new Vector3(662.6867f, 269.4327f, 101.6569f), new Vector3(0.0f, 0.0f, 158.196f), true, true, proplist);
-					crate = temproprdr;
-					spawnproptolistrdr("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
-					temproprdr.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
-					temproprdr.HasCollision = true;
+					spawnproptolist("h4_prop_h4_crates_full_01a", new Vector3(662.6867f, 269.4327f, 101.6569f), new Vector3(0.0f, 0.0f, 158.196f), true, true, proplist);
+					crate = spawnedprop;
+					spawnproptolist("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
+					spawnedprop.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
+					spawnedprop.HasCollision = true;
 						
 					spawnpedtolist(vendorpedmodelname(), new Vector3(0f, 0f, 0f), 0f);
 					tped.AttachTo(crate, 0, new Vector3(0.7f, 0, 1f), new Vector3(0,0, 90f));
@@ -649,11 +649,11 @@ namespace OnlineWeapons {
 					tped.CurrentBlip.Name = "Weapon Market";
 					tped.CurrentBlip.IsShortRange = true;
 					
-					spawnproptolistrdr("h4_prop_h4_crates_full_01a", new Vector3(1590.9739f, 3581.9087f, 34.3109f), new Vector3(0.0f, 0.0f, 25.7614f), true, true, proplist);
-					crate = temproprdr;
-					spawnproptolistrdr("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
-					temproprdr.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
-					temproprdr.HasCollision = true;
+					spawnproptolist("h4_prop_h4_crates_full_01a", new Vector3(1590.9739f, 3581.9087f, 34.3109f), new Vector3(0.0f, 0.0f, 25.7614f), true, true, proplist);
+					crate = spawnedprop;
+					spawnproptolist("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
+					spawnedprop.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
+					spawnedprop.HasCollision = true;
 						
 					spawnpedtolist(vendorpedmodelname(), new Vector3(0f, 0f, 0f), 0f);
 					tped.AttachTo(crate, 0, new Vector3(0.7f, 0, 1f), new Vector3(0,0, 90f));
@@ -670,11 +670,11 @@ namespace OnlineWeapons {
 					tped.CurrentBlip.Name = "Weapon Market";
 					tped.CurrentBlip.IsShortRange = true;
 					
-					spawnproptolistrdr("h4_prop_h4_crates_full_01a", new Vector3(1339.023f, 4311.533f, 36.9338f), new Vector3(0.0f, 0.0f, -176.1682f), true, true, proplist);
-					crate = temproprdr;
-					spawnproptolistrdr("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
-					temproprdr.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
-					temproprdr.HasCollision = true;
+					spawnproptolist("h4_prop_h4_crates_full_01a", new Vector3(1339.023f, 4311.533f, 36.9338f), new Vector3(0.0f, 0.0f, -176.1682f), true, true, proplist);
+					crate = spawnedprop;
+					spawnproptolist("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
+					spawnedprop.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
+					spawnedprop.HasCollision = true;
 						
 					spawnpedtolist(vendorpedmodelname(), new Vector3(0f, 0f, 0f), 0f);
 					tped.AttachTo(crate, 0, new Vector3(0.7f, 0, 1f), new Vector3(0,0, 90f));
@@ -691,11 +691,11 @@ namespace OnlineWeapons {
 					tped.CurrentBlip.Name = "Weapon Market";
 					tped.CurrentBlip.IsShortRange = true;
 					
-					spawnproptolistrdr("h4_prop_h4_crates_full_01a", new Vector3(-59.9908f, 6392.1846f, 30.3999f), new Vector3(0.0f, 0.0f, -46.8879f), true, true, proplist);
-					crate = temproprdr;
-					spawnproptolistrdr("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
-					temproprdr.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
-					temproprdr.HasCollision = true;
+					spawnproptolist("h4_prop_h4_crates_full_01a", new Vector3(-59.9908f, 6392.1846f, 30.3999f), new Vector3(0.0f, 0.0f, -46.8879f), true, true, proplist);
+					crate = spawnedprop;
+					spawnproptolist("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
+					spawnedprop.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
+					spawnedprop.HasCollision = true;
 						
 					spawnpedtolist(vendorpedmodelname(), new Vector3(0f, 0f, 0f), 0f);
 					tped.AttachTo(crate, 0, new Vector3(0.7f, 0, 1f), new Vector3(0,0, 90f));
@@ -712,11 +712,11 @@ namespace OnlineWeapons {
 					tped.CurrentBlip.Name = "Weapon Market";
 					tped.CurrentBlip.IsShortRange = true;
 					
-					spawnproptolistrdr("h4_prop_h4_crates_full_01a", new Vector3(1434.8531f, 6353.8804f, 22.8942f), new Vector3(0.0f, 0.0f, 127.1165f), true, true, proplist);
-					crate = temproprdr;
-					spawnproptolistrdr("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
-					temproprdr.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
-					temproprdr.HasCollision = true;
+					spawnproptolist("h4_prop_h4_crates_full_01a", new Vector3(1434.8531f, 6353.8804f, 22.8942f), new Vector3(0.0f, 0.0f, 127.1165f), true, true, proplist);
+					crate = spawnedprop;
+					spawnproptolist("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
+					spawnedprop.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
+					spawnedprop.HasCollision = true;
 						
 					spawnpedtolist(vendorpedmodelname(), new Vector3(0f, 0f, 0f), 0f);
 					tped.AttachTo(crate, 0, new Vector3(0.7f, 0, 1f), new Vector3(0,0, 90f));
@@ -733,11 +733,11 @@ namespace OnlineWeapons {
 					tped.CurrentBlip.Name = "Weapon Market";
 					tped.CurrentBlip.IsShortRange = true;
 					
-					spawnproptolistrdr("h4_prop_h4_crates_full_01a", new Vector3(-850.2151f, 5407.3325f, 33.5384f), new Vector3(0.0f, 0.0f, -164.8901f), true, true, proplist);
-					crate = temproprdr;
-					spawnproptolistrdr("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
-					temproprdr.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
-					temproprdr.HasCollision = true;
+					spawnproptolist("h4_prop_h4_crates_full_01a", new Vector3(-850.2151f, 5407.3325f, 33.5384f), new Vector3(0.0f, 0.0f, -164.8901f), true, true, proplist);
+					crate = spawnedprop;
+					spawnproptolist("ex_prop_crate_closed_sc", new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), true, true, proplist);
+					spawnedprop.AttachTo(crate, 0, new Vector3(2.4f, 0.0f, 0.0f), new Vector3(0,0, -90f));
+					spawnedprop.HasCollision = true;
 						
 					spawnpedtolist(vendorpedmodelname(), new Vector3(0f, 0f, 0f), 0f);
 					tped.AttachTo(crate, 0, new Vector3(0.7f, 0, 1f), new Vector3(0,0, 90f));
@@ -1159,39 +1159,39 @@ namespace OnlineWeapons {
 
 		/// <summary>
 		/// Blocks the script until the model has loaded and the prop exists. A model that is
-		/// invalid or not in the game archives spawns nothing, and temproprdr keeps its previous
+		/// invalid or not in the game archives spawns nothing, and spawnedprop keeps its previous
 		/// value.
 		/// </summary>
-		private void spawnproptolistrdr(string modelname, Vector3 pos, Vector3 rot, bool freeze, bool collision, List<Prop> list, bool placeonground = false) {
+		private void spawnproptolist(string modelname, Vector3 pos, Vector3 rot, bool freeze, bool collision, List<Prop> list, bool placeonground = false) {
 			Model propmodel = new Model(modelname);
 			propmodel.Request(10000);
 
 			if(propmodel.IsValid && propmodel.IsInCdImage) {
-				temproprdr = null;
+				spawnedprop = null;
 
 				while(!propmodel.IsLoaded) {
 					Script.Wait(50);
 				}
 
-				temproprdr = World.CreateProp(propmodel, pos, rot, false, placeonground);
+				spawnedprop = World.CreateProp(propmodel, pos, rot, false, placeonground);
 
-				while(!Function.Call<bool>(Hash.DOES_ENTITY_EXIST, temproprdr)) {
+				while(!Function.Call<bool>(Hash.DOES_ENTITY_EXIST, spawnedprop)) {
 					Script.Wait(50);
 				}
 
-				temproprdr.HasCollision = collision;
+				spawnedprop.HasCollision = collision;
 
 				// nextnocollision overrides the collision argument for every prop spawned while it
 				// is set.
 				if(nextnocollision) {
-					temproprdr.HasCollision = false;
+					spawnedprop.HasCollision = false;
 				}
 
-				temproprdr.FreezePosition = freeze;
-				temproprdr.LodDistance = 999;
+				spawnedprop.FreezePosition = freeze;
+				spawnedprop.LodDistance = 999;
 				// Every prop is appended to proplist, which OnShutdown deletes, whatever list was
 				// passed in.
-				proplist.Add(temproprdr);
+				proplist.Add(spawnedprop);
 			}
 		}
 
@@ -1430,7 +1430,7 @@ namespace OnlineWeapons {
 		bool enw = false;
 		int wept;
 		Blip termb;
-		Prop temproprdr = null;
+		Prop spawnedprop = null;
 		int enemctimer;
 		bool isnz;
 		int demoncoren = 0;
