@@ -989,7 +989,7 @@ namespace OnlineWeapons {
 
 									// Writes "1" under the weapon's name. The equip loops read
 									// exactly this key back on load and after a character switch.
-									Write(selectedweapon.ToString() ?? "", "1", weaponsection);
+									Write(selectedweapon.ToString(), "1", weaponsection);
 								}
 							}
 						}
