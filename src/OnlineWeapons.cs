@@ -908,8 +908,8 @@ namespace OnlineWeapons {
 						}
 					}
 
-					// Right and Left set stepweapon and tbool1 (true for Right). The weapon index is
-					// stepped just below.
+					// Right and Left set stepweapon and tbool1 (true for Right). The weapon index
+					// is stepped just below.
 					if(Game.IsControlJustPressed(2, GTA.Control.FrontendRight)) {
 						stepweapon = true;
 						tbool1 = true;
@@ -920,8 +920,8 @@ namespace OnlineWeapons {
 						tbool1 = false;
 					}
 
-					// weaponindex moves by one within 0 to 35, the range the equip loops load back, and
-					// wraps at both ends. State 2 then rebuilds the menu for the new weapon.
+					// weaponindex moves by one within 0 to 35, the range the equip loops load back,
+					// and wraps at both ends. State 2 then rebuilds the menu for the new weapon.
 					if(stepweapon) {
 						if(tbool1) {
 							weaponindex++;
